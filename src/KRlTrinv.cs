@@ -296,7 +296,8 @@ namespace KRlTrinvBD
             
             this.g_valueA = valueA;
             this.g_valueB = valueB;
-            // A new channel is created on every call. The previous channel is not closed here.
+            // A new channel is created on every call. The previous one is aborted, as it may be faulted.
+            if (this.com != null) ((System.ServiceModel.IClientChannel)this.com).Abort();
             this.com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKRlTrinvWCF>(valueA,valueB).Channel;
         }
 

@@ -1,6 +1,8 @@
 namespace KRlTrinvBD.Tests
 {
     using System;
+    using System.Linq;
+    using System.Net.NetworkInformation;
     using System.Runtime.InteropServices;
     using Xunit;
 
@@ -83,6 +85,21 @@ namespace KRlTrinvBD.Tests
             Assert.StartsWith(typeof(ObjectDisposedException).FullName, ex.Message);
             KRlTrinv second = this.fixture.Connect();
             Assert.Equal(1, second.Generic(new object[] { "b" }, out dataOut));
+        }
+
+        [Fact]
+        public void SetAppserverAgainLeavesOneConnectionOpen()
+        {
+            int port = new Uri(this.fixture.Folder).Port;
+            Func<int> open = () => IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections()
+                .Count(c => c.RemoteEndPoint.Port == port && c.State == TcpState.Established);
+            int before = open();
+            KRlTrinv server = this.fixture.Connect();
+            server.Set_Appserver(this.fixture.Folder, AppServerFixture.Service);
+            server.Set_Appserver(this.fixture.Folder, AppServerFixture.Service);
+            object dataOut;
+            Assert.Equal(1, server.Generic(new object[] { "a" }, out dataOut));
+            Assert.Equal(before + 1, open());
         }
     }
 }
