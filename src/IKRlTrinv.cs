@@ -16,7 +16,7 @@ namespace KRlTrinvBD
         /// Carpeta contenedora del archivo WcfCaller, es decir: 
         /// http://SERVIDOR:PUERTO/carpetaAppServidor
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string folderAddress, string serviceName);
         /// <summary>
         /// The reconnect logic treats a result of 1 as a failed login.
         /// </summary>

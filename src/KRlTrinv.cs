@@ -28,11 +28,11 @@ namespace KRlTrinvBD
         private object g_data_out;
         private string g_Txterror;
         /// <summary>
-        /// Together with g_valueB, this keeps the arguments of the last Set_Appserver call so that
-        /// a reconnect builds the channel the same way.
+        /// Together with g_serviceName, this keeps the arguments of the last Set_Appserver call so
+        /// that a reconnect builds the channel the same way.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_folderAddress;
+        private string g_serviceName;
 
         /// <summary>
         /// This forwards to the service and retries once after a reconnect on a communication error
@@ -279,7 +279,7 @@ namespace KRlTrinvBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_folderAddress, g_serviceName);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -291,14 +291,14 @@ namespace KRlTrinvBD
         /// Carpeta contenedora del archivo WcfCaller, es decir: 
         /// http://SERVIDOR:PUERTO/carpetaAppServidor
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB) 
+        public void Set_Appserver(string folderAddress, string serviceName) 
         {
             
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_folderAddress = folderAddress;
+            this.g_serviceName = serviceName;
             // A new channel is created on every call. The previous one is aborted, as it may be faulted.
             if (this.com != null) ((System.ServiceModel.IClientChannel)this.com).Abort();
-            this.com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKRlTrinvWCF>(valueA,valueB).Channel;
+            this.com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKRlTrinvWCF>(folderAddress,serviceName).Channel;
         }
 
 
