@@ -155,7 +155,7 @@ namespace KRlTrinvBD
             {
                 // A timeout is not retried here. The caller gets the type name followed by the
                 // inactivity message text.
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (System.Exception ex)
             {
@@ -181,7 +181,7 @@ namespace KRlTrinvBD
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (System.Exception ex)
             {
@@ -206,7 +206,7 @@ namespace KRlTrinvBD
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (System.Exception ex)
             {
@@ -231,7 +231,7 @@ namespace KRlTrinvBD
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (System.Exception ex)
             {
@@ -256,7 +256,7 @@ namespace KRlTrinvBD
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (System.Exception ex)
             {
@@ -269,7 +269,7 @@ namespace KRlTrinvBD
         }
 
         // Inicialización del Server
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         /// <summary>
         /// This rebuilds the channel with the stored server values and replays the login with the
@@ -365,11 +365,11 @@ namespace KRlTrinvBD
             {
                 // Generic is never retried. Communication errors and timeouts both surface with
                 // the inactivity message.
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + InactivityMessage);
             }
             catch (System.Exception ex)
             {
@@ -394,11 +394,11 @@ namespace KRlTrinvBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.Exception ex)
             {
@@ -418,11 +418,11 @@ namespace KRlTrinvBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.Exception ex)
             {
@@ -450,11 +450,11 @@ namespace KRlTrinvBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.Exception ex)
             {
@@ -476,11 +476,11 @@ namespace KRlTrinvBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.Exception ex)
             {
@@ -501,11 +501,11 @@ namespace KRlTrinvBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.TimeoutException ex)
             {
-                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + InactivityMessage);
             }
             catch (System.Exception ex)
             {
