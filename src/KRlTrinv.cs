@@ -88,7 +88,7 @@ namespace KRlTrinvBD
             object[] sParam;
             // A scalar is wrapped in a one-element array. For example, Params = 5 is sent as {5},
             // and DBNull, already turned into "", is sent as {""}.
-            if (Params is object[] && !(Params is System.DBNull)) sParam = (object[])Params;
+            if (Params is object[]) sParam = (object[])Params;
             else
             {
                 sParam = new object[1];
@@ -467,8 +467,7 @@ namespace KRlTrinvBD
             try
             {
                 object[] mPDataIN = (object[])pDataIN;
-                int a= this.com.GenerarRMT(mPDataIN);
-                return a;
+                return this.com.GenerarRMT(mPDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
